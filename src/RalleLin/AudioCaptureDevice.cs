@@ -16,6 +16,10 @@ namespace RalleLin;
 [ProjectedRuntimeClass(typeof(IAudioCaptureDevice))]
 public sealed partial class AudioCaptureDevice : ICustomQueryInterface, IWinRTObject, IDynamicInterfaceCastable, IUnmanagedVirtualMethodTableProvider
 {
+    private readonly IObjectReference _inner = null;
+    private volatile ConcurrentDictionary<RuntimeTypeHandle, IObjectReference> _queryInterfaceCache;
+    private volatile ConcurrentDictionary<RuntimeTypeHandle, object> _additionalTypeData;
+
     /// <summary>
     /// Prefers the wrapped reference, and falls back to the native object only when _inner is
     /// unset, so identity checks and hashing always use the native pointer.

@@ -16,6 +16,10 @@ namespace RalleLin;
 [ProjectedRuntimeClass(typeof(ICaptureEndedEventArgs))]
 public sealed partial class CaptureEndedEventArgs : ICustomQueryInterface, IWinRTObject, IDynamicInterfaceCastable, IUnmanagedVirtualMethodTableProvider
 {
+    private readonly IObjectReference _inner = null;
+    private volatile ConcurrentDictionary<RuntimeTypeHandle, IObjectReference> _queryInterfaceCache;
+    private volatile ConcurrentDictionary<RuntimeTypeHandle, object> _additionalTypeData;
+
     private nint ThisPtr => _inner is not null ? _inner.ThisPtr : ((IWinRTObject)this).NativeObject.ThisPtr;
 
     private IObjectReference _objRef_global__RalleLin_ICaptureEndedEventArgs => _inner;

@@ -19,6 +19,13 @@ namespace RalleLin;
 [ProjectedRuntimeClass(typeof(IScreenCaptureSession))]
 public sealed partial class ScreenCaptureSession : IDisposable, ICustomQueryInterface, IWinRTObject, IDynamicInterfaceCastable, IUnmanagedVirtualMethodTableProvider
 {
+    private readonly IObjectReference _inner = null;
+    private volatile ConcurrentDictionary<RuntimeTypeHandle, IObjectReference> _queryInterfaceCache;
+    private volatile ConcurrentDictionary<RuntimeTypeHandle, object> _additionalTypeData;
+    private volatile IObjectReference ___objRef_global__System_IDisposable;
+    private static volatile IObjectReference ___objRef_global__RalleLin_ScreenCaptureSession;
+    private static volatile IObjectReference ___objRef_global__RalleLin_IScreenCaptureSessionStatics;
+
     private const string RuntimeClassName = "RalleLin.ScreenCaptureSession";
 
     private nint ThisPtr => _inner is not null ? _inner.ThisPtr : ((IWinRTObject)this).NativeObject.ThisPtr;

@@ -5,6 +5,8 @@ namespace WinRT;
 
 internal sealed partial class _EventSource_global__Windows_Foundation_TypedEventHandler_global__RalleLin_ScreenCaptureSession__global__RalleLin_CaptureEndedEventArgs_ : ABI.WinRT.Interop.EventSource<EndedHandler>
 {
+    private static readonly bool initialized;
+
     static _EventSource_global__Windows_Foundation_TypedEventHandler_global__RalleLin_ScreenCaptureSession__global__RalleLin_CaptureEndedEventArgs_()
     {
         initialized = GenericTypeInstantiations.Windows_Foundation_TypedEventHandler_2_RalleLin_ScreenCaptureSession__RalleLin_CaptureEndedEventArgs.EnsureInitialized();

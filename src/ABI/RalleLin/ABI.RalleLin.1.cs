@@ -16,7 +16,7 @@ namespace ABI.RalleLin
         public static global::WinRT.IObjectReference CreateMarshaler(global::RalleLin.CaptureEndedEventArgs obj) => (obj is not null) ? global::WinRT.MarshalInspectable<global::RalleLin.CaptureEndedEventArgs>.CreateMarshaler<global::WinRT.Interop.IUnknownVftbl>(
             obj,
             ABI.RalleLin.ICaptureEndedEventArgsMethods.IID,
-            isAggregation: true) : null;
+            unwrapObject: true) : null;
         
         /// <summary>
         /// Unlike CreateMarshaler, this passes obj straight through without a null check, so
@@ -25,7 +25,7 @@ namespace ABI.RalleLin
         public static global::WinRT.ObjectReferenceValue CreateMarshaler2(global::RalleLin.CaptureEndedEventArgs obj) => global::WinRT.MarshalInspectable<object>.CreateMarshaler2(
             obj,
             ABI.RalleLin.ICaptureEndedEventArgsMethods.IID,
-            isAggregation: true);
+            unwrapObject: true);
 
         public static nint GetAbi(global::WinRT.IObjectReference value) => value is not null ? global::WinRT.MarshalInterfaceHelper<object>.GetAbi(value) : default;
 

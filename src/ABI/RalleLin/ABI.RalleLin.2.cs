@@ -12,12 +12,12 @@ namespace ABI.RalleLin
         public static global::WinRT.IObjectReference CreateMarshaler(global::RalleLin.ScreenCaptureSession obj) => (obj is not null) ? global::WinRT.MarshalInspectable<global::RalleLin.ScreenCaptureSession>.CreateMarshaler<global::WinRT.Interop.IUnknownVftbl>(
             obj,
             ABI.RalleLin.IScreenCaptureSessionMethods.IID,
-            isAggregation: true) : null;
+            unwrapObject: true) : null;
         
         public static global::WinRT.ObjectReferenceValue CreateMarshaler2(global::RalleLin.ScreenCaptureSession obj) => global::WinRT.MarshalInspectable<object>.CreateMarshaler2(
             obj,
             ABI.RalleLin.IScreenCaptureSessionMethods.IID,
-            isAggregation: true);
+            unwrapObject: true);
 
         public static nint GetAbi(global::WinRT.IObjectReference value) => value is not null ? global::WinRT.MarshalInterfaceHelper<object>.GetAbi(value) : default;
 

@@ -6,6 +6,8 @@ namespace QuareFen.ScreenRecording;
 [WinRT.WinRTExposedType(typeof(WinRT.QuareFen_ScreenRecordingVtableClasses.QuareFen_ScreenRecording_CaptureComponentSessionWinRTTypeDetails))]
 internal sealed partial class CaptureComponentSession : IRecordingSession, IDisposable
 {
+    private readonly RalleLin.ScreenCaptureSession session;
+
     internal CaptureComponentSession(IntPtr windowHandle, string? filePath, int frameRate, int bitrate, int maxLongEdge, string? audioDeviceId)
     {
         this.session = new RalleLin.ScreenCaptureSession();

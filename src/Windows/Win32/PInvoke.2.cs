@@ -20,7 +20,7 @@ internal static partial class PInvoke
     internal static extern unsafe BOOL GetMonitorInfo(HMONITOR hMonitor, MONITORINFO* lpmi);
 
     [SupportedOSPlatform("windows5.0")]
-    [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
+    [global::System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
     internal static unsafe BOOL GetMonitorInfo(HMONITOR hMonitor, ref MONITORINFO lpmi)
     {
         // Pins the caller's struct so the native call writes straight into it; cbSize must be set

@@ -19,7 +19,7 @@ internal static partial class PInvoke
     internal static extern unsafe BOOL GetWindowRect(HWND hWnd, RECT* lpRect);
 
     [SupportedOSPlatform("windows5.0")]
-    [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
+    [global::System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
     internal static unsafe BOOL GetWindowRect(HWND hWnd, out RECT lpRect)
     {
         // The out parameter is pinned and filled in place by the native call.

@@ -19,7 +19,7 @@ internal static partial class PInvoke
     internal static extern unsafe BOOL EnumDisplaySettings(PCWSTR lpszDeviceName, ENUM_DISPLAY_SETTINGS_MODE iModeNum, DEVMODEW* lpDevMode);
 
     [SupportedOSPlatform("windows5.0")]
-    [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
+    [global::System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
     internal static unsafe BOOL EnumDisplaySettings(string? lpszDeviceName, ENUM_DISPLAY_SETTINGS_MODE iModeNum, ref DEVMODEW lpDevMode)
     {
         // Pinning a null string yields a null pointer, which the native call treats as the current

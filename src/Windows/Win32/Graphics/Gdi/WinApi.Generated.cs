@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Runtime.InteropServices;
 using Windows.Win32.Foundation;
 
 namespace Windows.Win32.Graphics.Gdi
@@ -57,6 +58,116 @@ namespace Windows.Win32.Graphics.Gdi
         DMTT_DOWNLOAD = 0x2,
         DMTT_SUBDEV = 0x3,
         DMTT_DOWNLOAD_OUTLINE = 0x4,
+    }
+
+    [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.183+73e6125f79.RR")]
+    internal struct DEVMODEW
+    {
+        internal __char_32 dmDeviceName;
+
+        internal ushort dmSpecVersion;
+
+        internal ushort dmDriverVersion;
+
+        internal ushort dmSize;
+
+        internal ushort dmDriverExtra;
+
+        internal DEVMODE_FIELD_FLAGS dmFields;
+
+        internal _Anonymous1_e__Union Anonymous1;
+
+        internal short dmColor;
+
+        internal short dmDuplex;
+
+        internal short dmYResolution;
+
+        internal DEVMODE_TRUETYPE_OPTION dmTTOption;
+
+        internal short dmCollate;
+
+        internal __char_32 dmFormName;
+
+        internal ushort dmLogPixels;
+
+        internal uint dmBitsPerPel;
+
+        internal uint dmPelsWidth;
+
+        internal uint dmPelsHeight;
+
+        internal _Anonymous2_e__Union Anonymous2;
+
+        internal uint dmDisplayFrequency;
+
+        internal uint dmICMMethod;
+
+        internal uint dmICMIntent;
+
+        internal uint dmMediaType;
+
+        internal uint dmDitherType;
+
+        internal uint dmReserved1;
+
+        internal uint dmReserved2;
+
+        internal uint dmPanningWidth;
+
+        internal uint dmPanningHeight;
+
+        [StructLayout(LayoutKind.Explicit)]
+        [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.183+73e6125f79.RR")]
+        internal struct _Anonymous1_e__Union
+        {
+            [FieldOffset(0)]
+            internal _Anonymous1_e__Struct Anonymous1;
+
+            [FieldOffset(0)]
+            internal _Anonymous2_e__Struct Anonymous2;
+
+            [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.183+73e6125f79.RR")]
+            internal struct _Anonymous1_e__Struct
+            {
+                internal short dmOrientation;
+
+                internal short dmPaperSize;
+
+                internal short dmPaperLength;
+
+                internal short dmPaperWidth;
+
+                internal short dmScale;
+
+                internal short dmCopies;
+
+                internal short dmDefaultSource;
+
+                internal short dmPrintQuality;
+            }
+
+            [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.183+73e6125f79.RR")]
+            internal struct _Anonymous2_e__Struct
+            {
+                internal POINTL dmPosition;
+
+                internal uint dmDisplayOrientation;
+
+                internal uint dmDisplayFixedOutput;
+            }
+        }
+
+        [StructLayout(LayoutKind.Explicit)]
+        [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.183+73e6125f79.RR")]
+        internal struct _Anonymous2_e__Union
+        {
+            [FieldOffset(0)]
+            internal uint dmDisplayFlags;
+
+            [FieldOffset(0)]
+            internal uint dmNup;
+        }
     }
 
     [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.183+73e6125f79.RR")]
