@@ -1,4 +1,3 @@
-using QuareFen.Core.Contracts.Interfaces;
 using QuareFen.ScreenRecording;
 using Xunit;
 
@@ -6,15 +5,8 @@ namespace QuareFen.ScreenRecording.Tests;
 
 public class ScreenRecorderChecksTests
 {
-    private sealed class NullLogger : ILogger
-    {
-        public void LogWarn(string message, Exception exception)
-        {
-        }
-    }
-
     private static ScreenRecorder CreateRecorder() =>
-        new(new RecordingLimits(TimeSpan.FromMinutes(1), 1 << 20), new DisplayCaptureScope(), new NullLogger());
+        new(new RecordingLimits(TimeSpan.FromMinutes(1), 1 << 20), new DisplayCaptureScope(), new TestLogger());
 
     [Fact]
     public void Prepare_WithoutWindowHandleOrPath_Throws()
