@@ -164,7 +164,10 @@ public sealed unsafe class CaptureSession : NativeObject
         }
     }
 
-    /// <summary>Stops writing and closes the file; with an error text, also raises Ended.</summary>
+    /// <summary>
+    /// Stops writing and closes the file, then raises Ended with <paramref name="error"/>, empty for
+    /// a plain Stop; Close passes null and raises nothing.
+    /// </summary>
     private void End(string error)
     {
         lock (gate)
@@ -177,15 +180,12 @@ public sealed unsafe class CaptureSession : NativeObject
         }
     }
 
+    /// <summary>Called under the lock: raises Ended on another thread, holding what it hands on until then.</summary>
     private void RaiseEnded(string error)
     {
         IntPtr sender = QueryInterface(IID_IScreenCaptureSession);
-        IntPtr[] targets;
-        lock (gate)
-        {
-            targets = handlers.Values.ToArray();
-            foreach (IntPtr handler in targets) Marshal.AddRef(handler);
-        }
+        IntPtr[] targets = handlers.Values.ToArray();
+        foreach (IntPtr handler in targets) Marshal.AddRef(handler);
         IntPtr args = new EndedArgs(FilePath, error).QueryInterface(EndedArgs.IID_ICaptureEndedEventArgs);
         ThreadPool.QueueUserWorkItem(_ =>
         {

@@ -117,15 +117,9 @@ public abstract unsafe class NativeObject
             {
                 foreach (var (_, pointer) in interfaces) ((IntPtr*)pointer)[1] = IntPtr.Zero;
                 handle.Free();
-                OnReleased();
             }
             return (uint)references;
         }
-    }
-
-    /// <summary>Called when the last native reference is released.</summary>
-    protected virtual void OnReleased()
-    {
     }
 
     [UnmanagedCallersOnly]
