@@ -22,7 +22,11 @@ QuareFen.ScreenRecording.StandIns.StandIns.Install();
 
 using var recorder = new ScreenRecorder(limits, new DisplayCaptureScope(), new ConsoleLogger());
 Console.WriteLine($"IsSupported: {ScreenRecorder.IsSupported}");
-Console.WriteLine($"Microphone access: {recorder.GetMicrophoneAccess()}, requested: {await recorder.RequestMicrophoneAccessAsync()}");
+Console.WriteLine($"Microphone access: {recorder.GetMicrophoneAccess()}");
+bool microphoneAllowed = await recorder.RequestMicrophoneAccessAsync();
+Console.WriteLine($"Microphone access requested: {(microphoneAllowed ? "allowed" : "denied")}, now {recorder.GetMicrophoneAccess()}");
+// Where access is denied, the user is sent to the settings that can allow it.
+if (!microphoneAllowed) recorder.OpenMicrophonePrivacySettings();
 foreach (AudioInputDevice input in recorder.GetAudioInputDevices())
     Console.WriteLine($"Audio input: {input.Id} \"{input.Name}\"{(input.IsDefault ? " (default)" : "")}");
 Console.WriteLine($"Work area: {recorder.GetWorkAreaOnScreen(window)?.ToString() ?? "none"}");

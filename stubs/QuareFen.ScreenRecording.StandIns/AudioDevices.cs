@@ -20,15 +20,27 @@ internal static unsafe class AudioDevices
     private static readonly Guid IID_IIterable = GuidGenerator.CreateIID(typeof(IEnumerable<RalleLin.AudioCaptureDevice>));
     private static readonly Guid IID_IIterator = GuidGenerator.CreateIID(typeof(IEnumerator<RalleLin.AudioCaptureDevice>));
 
+    /// <summary>The microphones the setting names now, as ids and names, the default first.</summary>
+    internal static List<(string Id, string Name)> Present()
+    {
+        var microphones = new List<(string Id, string Name)>();
+        foreach (string entry in (Environment.GetEnvironmentVariable(Setting) ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+        {
+            string[] parts = entry.Split('=', 2);
+            microphones.Add((parts[0].Trim(), parts.Length > 1 ? parts[1].Trim() : parts[0].Trim()));
+        }
+        return microphones;
+    }
+
+    /// <summary>Makes <paramref name="microphones"/> the setting.</summary>
+    internal static void Set(List<(string Id, string Name)> microphones) =>
+        Environment.SetEnvironmentVariable(Setting, string.Join(';', microphones.Select(microphone => $"{microphone.Id}={microphone.Name}")));
+
     /// <summary>A new vector of the devices the setting names now, as its IVectorView.</summary>
     internal static IntPtr Vector()
     {
         var devices = new List<Device>();
-        foreach (string entry in (Environment.GetEnvironmentVariable(Setting) ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
-        {
-            string[] parts = entry.Split('=', 2);
-            devices.Add(new Device(parts[0].Trim(), parts.Length > 1 ? parts[1].Trim() : parts[0].Trim(), devices.Count == 0));
-        }
+        foreach (var (id, name) in Present()) devices.Add(new Device(id, name, devices.Count == 0));
         return new DeviceVector(devices).QueryInterface(IID_IVectorView);
     }
 

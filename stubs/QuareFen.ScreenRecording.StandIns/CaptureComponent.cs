@@ -88,8 +88,7 @@ public sealed unsafe class CaptureSession : NativeObject
         (IntPtr)(delegate* unmanaged<IntPtr, int>)&Close);
 
     private readonly object gate = new();
-    private readonly Dictionary<long, IntPtr> handlers = new();
-    private long nextToken;
+    private readonly NativeEvent ended = new();
     private FileStream file;
     private string openError;
     private Timer frameTimer;
@@ -180,25 +179,9 @@ public sealed unsafe class CaptureSession : NativeObject
         }
     }
 
-    /// <summary>Called under the lock: raises Ended on another thread, holding what it hands on until then.</summary>
-    private void RaiseEnded(string error)
-    {
-        IntPtr sender = QueryInterface(IID_IScreenCaptureSession);
-        IntPtr[] targets = handlers.Values.ToArray();
-        foreach (IntPtr handler in targets) Marshal.AddRef(handler);
-        IntPtr args = new EndedArgs(FilePath, error).QueryInterface(EndedArgs.IID_ICaptureEndedEventArgs);
-        ThreadPool.QueueUserWorkItem(_ =>
-        {
-            foreach (IntPtr handler in targets)
-            {
-                // TypedEventHandler's Invoke is slot 3, after IUnknown's three.
-                ((delegate* unmanaged<IntPtr, IntPtr, IntPtr, int>)(*(IntPtr**)handler)[3])(handler, sender, args);
-                Marshal.Release(handler);
-            }
-            Marshal.Release(args);
-            Marshal.Release(sender);
-        });
-    }
+    /// <summary>Called under the lock: raises Ended on another thread.</summary>
+    private void RaiseEnded(string error) =>
+        ended.Raise(QueryInterface(IID_IScreenCaptureSession), new EndedArgs(FilePath, error).QueryInterface(EndedArgs.IID_ICaptureEndedEventArgs));
 
     [UnmanagedCallersOnly]
     private static int Start(IntPtr thisPtr, ulong windowHandle, IntPtr filePath, uint frameRate, uint bitrate, uint maxLongEdge, IntPtr audioDeviceId) =>
@@ -223,24 +206,10 @@ public sealed unsafe class CaptureSession : NativeObject
     private static int GetSystemBorderDisabled(IntPtr thisPtr, byte* result) => Invoke<CaptureSession>(thisPtr, _ => *result = 0);
 
     [UnmanagedCallersOnly]
-    private static int AddEnded(IntPtr thisPtr, IntPtr handler, long* token) => Invoke<CaptureSession>(thisPtr, session =>
-    {
-        lock (session.gate)
-        {
-            Marshal.AddRef(handler);
-            *token = ++session.nextToken;
-            session.handlers.Add(*token, handler);
-        }
-    });
+    private static int AddEnded(IntPtr thisPtr, IntPtr handler, long* token) => Invoke<CaptureSession>(thisPtr, session => *token = session.ended.Add(handler));
 
     [UnmanagedCallersOnly]
-    private static int RemoveEnded(IntPtr thisPtr, long token) => Invoke<CaptureSession>(thisPtr, session =>
-    {
-        lock (session.gate)
-        {
-            if (session.handlers.Remove(token, out IntPtr handler)) Marshal.Release(handler);
-        }
-    });
+    private static int RemoveEnded(IntPtr thisPtr, long token) => Invoke<CaptureSession>(thisPtr, session => session.ended.Remove(token));
 
     /// <summary>IClosable.Close, which the projection's Dispose calls: ends the session without Ended.</summary>
     [UnmanagedCallersOnly]

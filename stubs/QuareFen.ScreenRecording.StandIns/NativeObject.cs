@@ -19,10 +19,14 @@ public abstract unsafe class NativeObject
     private const int S_OK = 0;
     private const int E_NOINTERFACE = unchecked((int)0x80004002);
     private const int E_POINTER = unchecked((int)0x80004003);
+    private const int E_NOTIMPL = unchecked((int)0x80004001);
 
     private static readonly Guid IID_IUnknown = new("00000000-0000-0000-C000-000000000046");
     private static readonly Guid IID_IInspectable = new("AF86E2E0-B12D-4C6A-9C5A-D7AA65101E90");
     private static readonly Guid IID_IAgileObject = new("94EA2B94-E9CC-49E0-C0FF-EE64CA8F5B90");
+
+    /// <summary>A vtable slot for a method that no caller of the stand-in calls: answers E_NOTIMPL.</summary>
+    protected static readonly IntPtr NotImplemented = (IntPtr)(delegate* unmanaged<IntPtr, int>)&NotImplementedMethod;
 
     private readonly List<(Guid Iid, IntPtr Pointer)> interfaces = new();
     private readonly string runtimeClassName;
@@ -152,6 +156,9 @@ public abstract unsafe class NativeObject
         *className = WinRT.MarshalString.FromManaged(From<NativeObject>(thisPtr).runtimeClassName);
         return S_OK;
     }
+
+    [UnmanagedCallersOnly]
+    private static int NotImplementedMethod(IntPtr thisPtr) => E_NOTIMPL;
 
     [UnmanagedCallersOnly]
     private static int GetTrustLevel(IntPtr thisPtr, int* trustLevel)
