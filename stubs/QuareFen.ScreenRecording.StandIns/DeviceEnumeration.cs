@@ -33,7 +33,7 @@ public static unsafe class DeviceEnumeration
             List<(string Id, string Name)> microphones = AudioDevices.Present();
             microphones.Add((id, name));
             AudioDevices.Set(microphones);
-            Report(watcher => watcher.Report(added: true));
+            Report(pluggedIn: true);
         }
     }
 
@@ -45,7 +45,7 @@ public static unsafe class DeviceEnumeration
             List<(string Id, string Name)> microphones = AudioDevices.Present();
             if (microphones.RemoveAll(microphone => microphone.Id == id) == 0) return;
             AudioDevices.Set(microphones);
-            Report(watcher => watcher.Report(added: false));
+            Report(pluggedIn: false);
         }
     }
 
@@ -57,12 +57,12 @@ public static unsafe class DeviceEnumeration
         _ => IntPtr.Zero,
     };
 
-    private static void Report(Action<AudioInputWatcher> report)
+    private static void Report(bool pluggedIn)
     {
         watchers.RemoveAll(reference => !reference.TryGetTarget(out _));
         foreach (WeakReference<AudioInputWatcher> reference in watchers)
         {
-            if (reference.TryGetTarget(out AudioInputWatcher watcher)) report(watcher);
+            if (reference.TryGetTarget(out AudioInputWatcher watcher)) watcher.Report(pluggedIn);
         }
     }
 
@@ -164,12 +164,12 @@ public sealed unsafe class AudioInputWatcher : NativeObject
     }
 
     /// <summary>Reports a microphone plugged in or unplugged, where the watcher is started.</summary>
-    internal void Report(bool added)
+    internal void Report(bool pluggedIn)
     {
         lock (gate)
         {
             if (status != DeviceWatcherStatus.Started && status != DeviceWatcherStatus.EnumerationCompleted) return;
-            Raise(added ? this.added.Call(Sender(), DeviceObject.Information()) : removed.Call(Sender(), DeviceObject.Update()));
+            Raise(pluggedIn ? added.Call(Sender(), DeviceObject.Information()) : removed.Call(Sender(), DeviceObject.Update()));
         }
     }
 
