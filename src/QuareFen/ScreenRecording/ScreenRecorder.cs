@@ -262,7 +262,7 @@ namespace QuareFen.ScreenRecording
             {
                 // Disposed outside the lock, so a slow teardown does not block the other members.
                 if (finished != null) finished.Dispose();
-                Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filePath)));
                 // Removes an earlier file at the same path, so the size limit measures only this
                 // recording. A failed delete is ignored.
                 TryDelete(filePath);
@@ -501,8 +501,8 @@ namespace QuareFen.ScreenRecording
                 // safely.
                 if (recorder == null) return;
                 // Stored before Stop, because OnSessionEnded reads it when the asynchronous end
-                // arrives.
-                stopReason = reason;
+                // arrives. A Cancel is kept, so a Stop or limit before that end does not undo it.
+                if (stopReason != RecordingStopReason.Cancelled) stopReason = reason;
                 current = recorder;
             }
             // Asynchronous: the finished file arrives through OnSessionEnded.
