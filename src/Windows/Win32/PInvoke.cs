@@ -1,20 +1,16 @@
-using System.Runtime.InteropServices;
-using System.Runtime.InteropServices.Marshalling;
-using System.Runtime.Versioning;
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+using Windows.Win32;
 using Windows.Win32.Foundation;
+using Windows.Win32.Graphics.Dwm;
 
-namespace Windows.Win32;
-
-/// <content>
-/// Contains the <see cref="PInvoke.CloseHandle(HANDLE)"/> method.
-/// </content>
-internal static partial class PInvoke
+namespace Windows.Win32
 {
     /// <summary>
-    /// SetLastError is set so a FALSE result can be followed by a read of the last Win32 error.
+    /// Provides access to the entrypoints of native methods.
     /// </summary>
-    [DllImport("KERNEL32.dll", EntryPoint = "CloseHandle", ExactSpelling = true, SetLastError = true)]
-    [DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
-    [SupportedOSPlatform("windows5.0")]
-    internal static extern BOOL CloseHandle(HANDLE hObject);
+    [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.183+73e6125f79.RR")]
+    internal static partial class PInvoke
+    {
+    }
 }
