@@ -45,11 +45,11 @@ namespace QuareFen.ScreenRecording
         /// </summary>
         private volatile bool deviceEnumerationSettled;
 
-        private IRecordingSession recorder;
-        private IRecordingSession finishedRecorder;
+        private IRecordingSession session;
+        private IRecordingSession finishedSession;
         /// <summary>
         /// Set while Prepare runs outside the lock. A second Prepare in that window therefore
-        /// throws even though recorder is still null.
+        /// throws even though session is still null.
         /// </summary>
         private bool preparing;
         private Timer limitTimer;
@@ -103,7 +103,7 @@ namespace QuareFen.ScreenRecording
         public bool IsRecording
         {
             // True from the end of a successful Prepare until RaiseFinished clears the session.
-            get { lock (gate) return recorder != null; }
+            get { lock (gate) return session != null; }
         }
 
         /// <inheritdoc />
@@ -117,7 +117,7 @@ namespace QuareFen.ScreenRecording
         public bool SystemDrawsRecordingFrame
         {
             // Comparing with false makes a null session read as false rather than null.
-            get { lock (gate) return recorder?.SystemBorderDisabled == false; }
+            get { lock (gate) return session?.SystemBorderDisabled == false; }
         }
 
         /// <inheritdoc />
@@ -244,11 +244,11 @@ namespace QuareFen.ScreenRecording
             lock (gate)
             {
                 // Only one session may exist or be in preparation at a time.
-                if (recorder != null || preparing)
+                if (session != null || preparing)
                     throw new InvalidOperationException("A recording is already running.");
                 preparing = true;
-                finished = finishedRecorder;
-                finishedRecorder = null;
+                finished = finishedSession;
+                finishedSession = null;
                 outputPath = filePath;
                 // Reset so that a Cancelled reason from the last recording does not mark this one
                 // as cancelled. OnSessionEnded gives Cancelled priority.
@@ -282,7 +282,7 @@ namespace QuareFen.ScreenRecording
 
             lock (gate)
             {
-                recorder = started;
+                session = started;
                 preparing = false;
             }
         }
@@ -307,9 +307,9 @@ namespace QuareFen.ScreenRecording
             IRecordingSession current;
             lock (gate)
             {
-                if (recorder == null)
+                if (session == null)
                     throw new InvalidOperationException("Prepare has to run before Start.");
-                current = recorder;
+                current = session;
                 // Restarted here and not in Prepare, so time spent prepared but paused is not
                 // counted toward the duration limit.
                 stopwatch.Restart();
@@ -327,7 +327,7 @@ namespace QuareFen.ScreenRecording
         public void SetMicrophoneMuted(bool muted)
         {
             IRecordingSession current;
-            lock (gate) current = recorder;
+            lock (gate) current = session;
             current?.SetMicrophoneMuted(muted);
         }
 
@@ -337,7 +337,7 @@ namespace QuareFen.ScreenRecording
             IRecordingSession current;
             lock (gate)
             {
-                current = recorder;
+                current = session;
                 // The stopwatch stops even with no session, so Elapsed and the duration limit
                 // leave out paused time.
                 stopwatch.Stop();
@@ -351,7 +351,7 @@ namespace QuareFen.ScreenRecording
             IRecordingSession current;
             lock (gate)
             {
-                current = recorder;
+                current = session;
                 stopwatch.Start();
             }
             current?.Resume();
@@ -380,10 +380,10 @@ namespace QuareFen.ScreenRecording
             {
                 limitTimer?.Dispose();
                 limitTimer = null;
-                current = recorder;
-                recorder = null;
-                finished = finishedRecorder;
-                finishedRecorder = null;
+                current = session;
+                session = null;
+                finished = finishedSession;
+                finishedSession = null;
             }
             // Unsubscribed before Dispose, so disposing does not raise Finished.
             if (current != null) current.Ended -= OnSessionEnded;
@@ -469,7 +469,7 @@ namespace QuareFen.ScreenRecording
             lock (gate)
             {
                 // A tick that arrives after the recording ended does nothing.
-                if (recorder == null) return;
+                if (session == null) return;
                 elapsed = stopwatch.Elapsed;
                 file = outputPath;
                 context = preparingContext;
@@ -499,11 +499,11 @@ namespace QuareFen.ScreenRecording
             {
                 // Stopping with no session is a no-op, so Stop, Cancel and a limit can all arrive
                 // safely.
-                if (recorder == null) return;
+                if (session == null) return;
                 // Stored before Stop, because OnSessionEnded reads it when the asynchronous end
                 // arrives. A Cancel is kept, so a Stop or limit before that end does not undo it.
                 if (stopReason != RecordingStopReason.Cancelled) stopReason = reason;
-                current = recorder;
+                current = session;
             }
             // Asynchronous: the finished file arrives through OnSessionEnded.
             current.Stop();
@@ -537,8 +537,8 @@ namespace QuareFen.ScreenRecording
                 limitTimer = null;
                 // Taking the session and clearing it under the lock makes IsRecording false before
                 // Finished is raised.
-                finished = recorder;
-                recorder = null;
+                finished = session;
+                session = null;
             }
 
             // Held, not disposed: the next Prepare disposes it.
@@ -546,7 +546,7 @@ namespace QuareFen.ScreenRecording
             {
                 finished.Ended -= OnSessionEnded;
                 // Kept for the next Prepare or Dispose to dispose.
-                lock (gate) finishedRecorder = finished;
+                lock (gate) finishedSession = finished;
             }
 
             // A cancelled file is deleted before Finished reports it.
